@@ -27,9 +27,8 @@ namespace WindRemoter
                 try
                 {
                 AutoUpdateInterface.InterfaceAutoUpdateMng mng = null;
-                // The updater is looked for in the current working directory, not next to this
-                // executable, so starting from another directory skips the update check.
-                string strPath = Environment.CurrentDirectory + "\\AutoUpdate.exe";
+                // The updater is looked for next to this executable, whatever the working directory.
+                string strPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoUpdate.exe");
                 if (System.IO.File.Exists(strPath))
                 {
                     // The updater assembly is loaded by reflection; if the type is missing or does

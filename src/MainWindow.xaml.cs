@@ -9,6 +9,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -76,8 +77,49 @@ namespace WindRemoter
         
 		public MainWindow()
 		{
+            // The map choices are filled before InitializeComponent, whose combo boxes bind to them.
+            _avaliableMapSources = (MapSource[])Enum.GetValues(typeof(MapSource));
+            _avaliableMapStyles = (MapStyle[])Enum.GetValues(typeof(MapStyle));
+            _startAcquisition = new RoutedUICommand("开始采集", "StartAcquisition", typeof(MainWindow));
+            _stopAcquisition = new RoutedUICommand("停止采集", "StopAcquisition", typeof(MainWindow));
+            _dsWindSpeedDirection = new ObservableCollection<WindRawData>();
+            _dsVerticalAirFlow = new ObservableDataSource<PointWindData>();
+            _windGraphDataSource = new ObservableCollection<PointWindData>();
+            _windProfileDataSource = new ObservableCollection<PointWindData>();
+            _rtAvgGennerator = new WindDataAvgGennerator();
+            _lanRemoter = new LANRemoter();
+            _wanRemoter = new WANRemoter();
 			this.InitializeComponent();
 		    map.Zoom(4);
+
+            var assembly = Assembly.GetExecutingAssembly();
+            tbxProductName.Text = ((AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute))).Product;
+            tbxVersion.Text = assembly.GetName().Version.ToString();
+
+            CommandBindings.Add(new CommandBinding(_startAcquisition, StartAcquisitionExcuted));
+            CommandBindings.Add(new CommandBinding(_stopAcquisition, StopAcquisitionExcuted));
+            _ctrl.StartAcquisition = _startAcquisition;
+            _ctrl.StopAcquisition = _stopAcquisition;
+
+            _chartWind.ItemsSource = _dsWindSpeedDirection;
+            _verticalWindRTL.ItemsSource = _dsVerticalAirFlow.Collection;
+            _windMarker.ItemsSource = _windGraphDataSource;
+            _verticalWindMarker.ItemsSource = _windGraphDataSource;
+            _windProfileHis.ItemsSource = _windProfileDataSource;
+            _verticalWindHis.ItemsSource = _windProfileDataSource;
+            _lineDetail = new LineGraphEx();
+            _chartWindSNR.Children.Add(_lineDetail);
+            _chartWindAvg.VerticalCursor.ValueChanged += VerticalCursor_ValueChanged;
+
+            _terminalPanelLAN.HostURL = Settings.Default.TerminalAddress;
+            _terminalPanelLAN.DoConnectDev += _terminalPanelLAN_DoConnectDev;
+            _terminalPanelLAN.DisconnectDev += _terminalPanelLAN_DoDisconnectDev;
+            _terminalPanelCloud.WDCName = Settings.Default.WDCName;
+            _terminalPanelCloud.DoConnectDev += _terminalPanelCloud_DoConnectDev;
+            _terminalPanelCloud.DisconnectDev += _terminalPanelCloud_DisconnectDev;
+
+            WNDRemoter.Instance.CoreConnectionStateChanged += Instance_CoreConnectionStateChanged;
+            WNDRemoter.Instance.RealtimeWindDataChanged += Instance_RealtimeWindDataChanged;
 		}
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -108,6 +150,7 @@ namespace WindRemoter
             // The endpoint is chosen before EnableActive is set. Disabling the other tab keeps
             // only one endpoint in use at a time.
             WNDRemoter.Instance.EndPoint = _lanRemoter;
+            WNDRemoter.Instance.Address = e.DevConnectString;
             Settings.Default.TerminalAddress = WNDRemoter.Instance.Address;
             Settings.Default.Save();
             WNDRemoter.Instance.EnableActive = true;
@@ -122,9 +165,10 @@ namespace WindRemoter
         void _terminalPanelCloud_DoConnectDev(object sender, RequestAccessDevEventArgs e)
         {
             WNDRemoter.Instance.EndPoint = _wanRemoter;
+            WNDRemoter.Instance.DevInfo.Name = e.DevName;
             // When login fails, the setup dialog gets the proxy. Cancelling it returns before
             // EnableActive is set, so the LAN tab stays enabled.
-            if (_wanRemoter.Login()!=WNDMXErrors.Success)
+            if (_wanRemoter.Login()!=LoginResult.Sucessed)
             {
                  var dlg = new LoginSetupDlg();
                  dlg.Owner = this;
@@ -326,9 +370,11 @@ namespace WindRemoter
 
         public void AddDataToPlot(PointWindData[] datas)
         {
+            // The column goes into _windGraphDataSource first, so the cursor moved by
+            // AddWindDataToHeatmap finds it there.
+            AddWindDataToMarkerChart(datas);
             AddWindDataToHeatmap(datas);
             AddVerticalWindDataToHeatmap(datas);
-            AddWindDataToMarkerChart(datas);
             _chartWindAvg.FitToView();
         }
 

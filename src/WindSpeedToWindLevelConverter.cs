@@ -38,10 +38,10 @@ namespace WindRemoter
         };
 
         /// <summary>
-        /// One entry per level from 0 to 17; level 18 has no finite middle value.
+        /// One entry per level from 0 to 18; level 18 has no finite middle value.
         /// </summary>
         private static double[] _middleValue = new double[]{
-            0, 2, 4,7,9,12,16,19,23,26,31,35,39,44,49,54,59, Double.NaN
+            0, 1, 2, 4,7,9,12,16,19,23,26,31,35,39,44,49,54,59, Double.NaN
         };
 
         #region IValueConverter members
@@ -74,7 +74,7 @@ namespace WindRemoter
 
         public static double GetMiddleValue(int level)
         {
-            // Levels outside 0 to 17 throw IndexOutOfRangeException, and -1, the NaN marker, is
+            // Levels outside 0 to 18 throw IndexOutOfRangeException, and -1, the NaN marker, is
             // one of them.
             return _middleValue[level];
         }

@@ -1,0 +1,9 @@
+namespace WindRemoter
+{
+    public enum RemoterState
+    {
+        Disconnected,
+        Connecting,
+        Connected
+    }
+}
