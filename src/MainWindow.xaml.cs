@@ -165,7 +165,6 @@ namespace WindRemoter
         void _terminalPanelCloud_DoConnectDev(object sender, RequestAccessDevEventArgs e)
         {
             WNDRemoter.Instance.EndPoint = _wanRemoter;
-            WNDRemoter.Instance.DevInfo.Name = e.DevName;
             // When login fails, the setup dialog gets the proxy. Cancelling it returns before
             // EnableActive is set, so the LAN tab stays enabled.
             if (_wanRemoter.Login()!=LoginResult.Sucessed)
@@ -178,6 +177,7 @@ namespace WindRemoter
                      return;
                  }
             }
+            WNDRemoter.Instance.DevInfo.Name = e.DevName;
             Settings.Default.WDCName = WNDRemoter.Instance.DevInfo.Name;
             Settings.Default.Save();
             WNDRemoter.Instance.EnableActive = true;
