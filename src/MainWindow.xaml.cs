@@ -349,6 +349,7 @@ namespace WindRemoter
         public void SetAverageDataType(PresenterType presenterType)
         {
             _rtAvgGennerator.ClearToCaculating();
+            _avgDataCount = 0;
         }
 
         /// <summary>

@@ -76,6 +76,9 @@ namespace WindRemoter
         }
         private void OnIsRemoterActivedChanged()
         {
+            // Before the template is applied there are no parts; OnApplyTemplate applies the state.
+            if (btnChange == null)
+                return;
             // Re-enabled here because DoChangeHost disables the button until activation flips.
             btnChange.IsEnabled = true;
             if (IsRemoterActived)
@@ -135,6 +138,9 @@ namespace WindRemoter
         }
         void UpdateState()
         {
+            // Before the template is applied there are no parts; OnApplyTemplate applies the state.
+            if (hostBox == null || btnChange == null)
+                return;
             switch (ConnectionState)
             {
                 case RemoterState.Disconnected:

@@ -75,17 +75,16 @@ namespace WindRemoter
         }
 
 
-        /// <summary>
-        /// Refreshes only the button and connection visuals; the OperationStates group is set in
-        /// OnIsRemoterActivedChanged, which OnApplyTemplate calls.
-        /// </summary>
         private static void OnIsRemoterActivedPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
-            ((TerminalPanelLAN)sender).UpdateState();
+            ((TerminalPanelLAN)sender).OnIsRemoterActivedChanged();
 
         }
         private void OnIsRemoterActivedChanged()
         {
+            // Before the template is applied there are no parts; OnApplyTemplate applies the state.
+            if (btnChange == null)
+                return;
             // Re-enabled here because DoChangeHost disables the button until the state changes.
             btnChange.IsEnabled = true;
             if (IsRemoterActived)
@@ -118,6 +117,9 @@ namespace WindRemoter
 
         private void UpdateState()
         {
+            // Before the template is applied there are no parts; OnApplyTemplate applies the state.
+            if (hostBox == null || btnChange == null)
+                return;
             switch (RemoterState)
             {
                 case CoreConnectionState.Disconnected:

@@ -156,9 +156,8 @@ namespace WindRemoter
             OnIsRunningChanged(IsRunning);
             OnAccessingStatesChanged(AccessingStates);
             OnConnectingStateChanged(ConnectingState);
-            // This proxy keeps its default service address, unlike the one in the login handler,
-            // which sets it from the Server setting.
             WNDMX.MXProxy client = new WNDMX.MXProxy();
+            client.ServiceURL = Properties.Settings.Default.Server;
             if (client.CheckIDInfo())
             {
                 _userNameBox.Text = string.Format("你好, {0}", client.UserName);

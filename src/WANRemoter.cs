@@ -239,6 +239,7 @@ namespace WindRemoter
 
         public void Dispose()
         {
+            Consumer.EnableActive = false;
             Deactive();
         }
 

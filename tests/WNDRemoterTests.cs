@@ -139,7 +139,8 @@ namespace WindRemoter.Tests
             _remoter.RealtimeWindDataChanged += onData;
             try
             {
-                _remoter.EndPoint = new WANRemoter();
+                var wan = new WANRemoter();
+                _remoter.EndPoint = wan;
                 _remoter.DevInfo.Name = "cloud-lidar-1";
                 _remoter.EnableActive = true;
                 WaitUntil(() => _remoter.CloudConnectingState == CloudConnectingStates.AccessDenied, "AccessDenied");
@@ -163,6 +164,13 @@ namespace WindRemoter.Tests
                 _remoter.EnableActive = false;
                 WaitUntil(() => _remoter.CoreConnectionState == CoreConnectionState.Offline
                     && _remoter.CloudConnectingState == CloudConnectingStates.Idle, "Offline and Idle");
+
+                // Disposing a running cloud connection switches it off instead of waiting forever.
+                _remoter.EnableActive = true;
+                WaitUntil(() => _remoter.CoreConnectionState == CoreConnectionState.Online, "Online again");
+                Assert.True(System.Threading.Tasks.Task.Run(() => wan.Dispose()).Wait(TimeSpan.FromSeconds(15)), "Dispose hung");
+                Assert.False(_remoter.EnableActive);
+                Assert.Equal(CoreConnectionState.Offline, _remoter.CoreConnectionState);
             }
             finally
             {
