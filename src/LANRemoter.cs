@@ -27,7 +27,7 @@ namespace WindRemoter
         {
             // A new thread is foreground by default; this one keeps polling and reconnecting until
             // Consumer.EnableActive turns false.
-            Thread _thdClient = new Thread((param) =>
+            Thread thdClient = new Thread((param) =>
             {
                 while (Consumer.EnableActive)
                 {
@@ -45,7 +45,7 @@ namespace WindRemoter
                 // Reached only after EnableActive is false, and set on this worker thread.
                 Consumer.CoreConnectionState = CoreConnectionState.Disconnected;
             });
-            _thdClient.Start();
+            thdClient.Start();
         }
    
         public override void Deactive()
@@ -100,18 +100,17 @@ namespace WindRemoter
 
             // Starts at DateTime's default value, so the first timestamp the unit reports triggers
             // a read.
-            DateTime dataTime = new DateTime();
+            DateTime lastDataTime = new DateTime();
             while (Consumer.EnableActive)
             {
                 UpdateState();
-                var _dataTime = _client.GetRealtimeDataTime();
+                var dataTime = _client.GetRealtimeDataTime();
                 // Data is fetched only when the unit's timestamp moves; a null timestamp skips the
                 // read.
-                if (_dataTime.HasValue && dataTime != _dataTime.Value)
+                if (dataTime.HasValue && lastDataTime != dataTime.Value)
                 {
-                    var data = _client.GetRealtimeData();
-                    Consumer.WindData = data;
-                    dataTime = _dataTime.Value;
+                    Consumer.WindData = _client.GetRealtimeData();
+                    lastDataTime = dataTime.Value;
                 }
 
                 // One state and timestamp poll every 2 seconds.
@@ -122,26 +121,26 @@ namespace WindRemoter
 
         private void UpdateState()
         {
-            var _states = _client.GetLidarStates();
+            var states = _client.GetLidarStates();
 
-            if (_states.AcquisitionStatu != Consumer.States.AcquisitionStatu)
-                if (_states.AcquisitionStatu != ItemStatu.Normal)
+            if (states.AcquisitionStatu != Consumer.States.AcquisitionStatu)
+                if (states.AcquisitionStatu != ItemStatu.Normal)
                      Consumer.States.AcquisitionStatu =  _client.GetLidarStates().AcquisitionStatu;
 
-            Consumer.States.AcquisitionStatu = _states.AcquisitionStatu;
-            Consumer.States.ConnectionState = _states.ConnectionState;
+            Consumer.States.AcquisitionStatu = states.AcquisitionStatu;
+            Consumer.States.ConnectionState = states.ConnectionState;
             Consumer.CoreConnectionState = CoreConnectionState.Connected;
-            Consumer.StorageUsed = _states.StorageUsed;
-            Consumer.States.IsReady = _states.IsReady;
-            Consumer.States.AcquisitionStatu = _states.AcquisitionStatu;
-            Consumer.States.ErrorByte = _states.ErrorByte;
-            Consumer.States.LaserTemperature1 = _states.LaserTemperature1;
-            Consumer.States.LaserTemperature2 = _states.LaserTemperature2;
-            Consumer.States.LaserCurrent = _states.LaserCurrent;
-            Consumer.States.Energy = _states.Energy;
-            Consumer.States.Frequency = _states.Frequency;
-            Consumer.States.Location = _states.Location;
-            Consumer.Resolution = _states.Resolution;
+            Consumer.StorageUsed = states.StorageUsed;
+            Consumer.States.IsReady = states.IsReady;
+            Consumer.States.AcquisitionStatu = states.AcquisitionStatu;
+            Consumer.States.ErrorByte = states.ErrorByte;
+            Consumer.States.LaserTemperature1 = states.LaserTemperature1;
+            Consumer.States.LaserTemperature2 = states.LaserTemperature2;
+            Consumer.States.LaserCurrent = states.LaserCurrent;
+            Consumer.States.Energy = states.Energy;
+            Consumer.States.Frequency = states.Frequency;
+            Consumer.States.Location = states.Location;
+            Consumer.Resolution = states.Resolution;
         }
         #endregion
 
