@@ -46,19 +46,19 @@ namespace WindRemoter
                     catch (Exception e)
                     {
                         System.Diagnostics.Trace.WriteLine(e);
-                        base.Consumer.CloudConnectingState = CloudConnectingStates.ServerNotReachable;
+                        Consumer.CloudConnectingState = CloudConnectingStates.ServerNotReachable;
                     }
 
-                    if (!base.Consumer.EnableActive)
+                    if (!Consumer.EnableActive)
                     {
-                        base.Consumer.CloudConnectingState = CloudConnectingStates.Idle;
+                        Consumer.CloudConnectingState = CloudConnectingStates.Idle;
                         break;
                     }
 
                     // These two outcomes cannot get better by retrying, so the thread stops
                     // instead of spinning.
-                    if (base.Consumer.CloudConnectingState == CloudConnectingStates.AccessDenied
-                        || base.Consumer.CloudConnectingState == CloudConnectingStates.DevNotExists)
+                    if (Consumer.CloudConnectingState == CloudConnectingStates.AccessDenied
+                        || Consumer.CloudConnectingState == CloudConnectingStates.DevNotExists)
                     {
                         break;
                     }
@@ -145,7 +145,7 @@ namespace WindRemoter
             }
 
             // 检查设备是否存在...
-            WDLidarInfo lidarInfo = _client.Client.AccessLidar(base.Consumer.DevInfo.Name.ToString(), 0);
+            WDLidarInfo lidarInfo = _client.Client.AccessLidar(Consumer.DevInfo.Name.ToString(), 0);
             // A null reply means the device name is unknown to the service.
             if (lidarInfo == null)
             {
