@@ -29,7 +29,7 @@ namespace WindRemoter
         /// property type, such as an int 15, makes registration throw.
         /// </summary>
         public static readonly DependencyProperty ResolutionProperty =
-            DependencyProperty.Register("Resolution", typeof (float), typeof (MainWindow), new FrameworkPropertyMetadata((float)15));
+            DependencyProperty.Register("Resolution", typeof (float), typeof (MainWindow), new FrameworkPropertyMetadata(15f));
 
         /// <summary>
         /// 判断地图控件是否采火星投影（偏移）坐标系
@@ -220,10 +220,9 @@ namespace WindRemoter
             }
             if (!double.IsNaN(indexValue))
             {
-                var tm = indexValue;
-                // Exact equality works because tm came from the same AcquiredAt through the same
-                // ToPlotValue conversion. Sorting by height makes the profile run bottom to top.
-                foreach (var wd in _windGraphDataSource.Where(d => d.AcquiredAt.ToPlotValue() == tm).OrderBy(d=>d.Height))
+                // Exact equality works because indexValue came from the same AcquiredAt through the
+                // same ToPlotValue conversion. Sorting by height makes the profile run bottom to top.
+                foreach (var wd in _windGraphDataSource.Where(d => d.AcquiredAt.ToPlotValue() == indexValue).OrderBy(d=>d.Height))
                     _windProfileDataSource.Add(wd);
 
                 _chartWindSync.FitToView();
