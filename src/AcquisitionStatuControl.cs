@@ -107,7 +107,7 @@ namespace WindRemoter
         }
         #endregion
 
-        #region AWacqusitionStatu Property
+        #region AcqusitionStatu Property
         public RoutedUICommand StartAcquisition
         {
             get { return (RoutedUICommand)GetValue(StartAcquisitionProperty); }

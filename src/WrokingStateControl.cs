@@ -23,7 +23,7 @@ namespace WindRemoter
 
         #endregion
 
-        #region AWacqusitionStatu Property
+        #region IsWorking Property
         public bool? IsWorking
         {
             get { return (bool?)GetValue(IsWorkingProperty); }
